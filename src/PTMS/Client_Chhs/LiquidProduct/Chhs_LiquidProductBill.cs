@@ -294,9 +294,9 @@ namespace ZENLEREX.Client.Chhs
 				case 2 :			//浏览状态
 					if(this.QueryState==0)			//初始未查询状态
 					{
-						this.AddButton.Enabled = false;
+						this.AddButton.Enabled = true;
 						this.UpdateButton.Enabled = true;
-						this.DelButton.Enabled = false;
+						this.DelButton.Enabled = true;
 						this.SaveButton.Enabled = false;
 						this.QuitButton.Enabled = false;
 						this.HeadRowButton.Enabled = true;
