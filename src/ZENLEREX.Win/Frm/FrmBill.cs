@@ -197,10 +197,11 @@ namespace ZENLEREX.Win.Frm
 		}
 
 		/// <summary>
-		/// 表头必录项检查
+		/// 表头必录项检查（先结束表格中未完成的录入）
 		/// </summary>
 		public bool BillDataValidity()
 		{
+			this.gridInput.EndEdit();
 			foreach (MyInputText mit in this.inputTexts)
 				if (mit.Required && mit.Text.Trim() == "")
 				{
@@ -298,6 +299,15 @@ namespace ZENLEREX.Win.Frm
 			return this.PageOperation("", " DESC");
 		}
 		#endregion
+
+		/// <summary>
+		/// 工具栏按钮随图像和文字自动大小，与Windows工具栏一致
+		/// </summary>
+		protected override void OnLoad(EventArgs e)
+		{
+			this.toolBarBase.ButtonSize = System.Drawing.Size.Empty;
+			base.OnLoad(e);
+		}
 
 		/// <summary>
 		/// F1：显示窗口帮助，即工具栏各按钮及其提示
