@@ -180,7 +180,7 @@ namespace ZENLEREX.Win.Frm
 		}
 
 		/// <summary>
-		/// 以查询结果填充录入框和录入表格；复制时保留本单的主键和单号，不带审核
+		/// 以查询结果填充录入框和录入表格；复制时保留本单的主键和单号，不带审核；布尔参数本窗体未用
 		/// </summary>
 		public void BillBrowseData(DataSet ds, bool bRefresh)
 		{
@@ -252,7 +252,7 @@ namespace ZENLEREX.Win.Frm
 		}
 
 		/// <summary>
-		/// 取单据编号规则的下一主键和单号（前缀+规则前缀+年月+流水号）
+		/// 取单据编号规则的下一主键和单号（前缀+规则前缀+年月+流水号）；布尔参数本窗体未用
 		/// </summary>
 		public bool GetBillIdCode(string sNumberCode, string sDate, string sPrefix, bool bPreview, ref string sBillId, ref string sBillCode)
 		{
