@@ -62,6 +62,10 @@ namespace PTMS.Tests
 			this.Type(1, "MaterialCode", "X9");
 			Assert.Null(this.Grid[1, "MaterialName"]);
 			Assert.Equal("Empty", this.Grid.Colmns["MaterialName"].ValidityValue["{1}"]);
+			this.Type(1, "MaterialCode", "M003");
+			this.Grid.ContextMenu.MenuItems[0].PerformClick();
+			Assert.Null(this.Grid.Colmns["MaterialName"].ValidityValue["{1}"]);
+			Assert.Equal(this.Cell(2, "MaterialName"), this.Grid.Colmns["MaterialName"].ValidityValue["{2}"]);
 		}
 
 		[Fact]

@@ -156,6 +156,41 @@ namespace ZENLEREX.Win.UserControl
 			if (!this.IsBlankRow(((DataGridView)this).Rows.Count)) ((DataGridView)this).Rows.Add();
 		}
 
+		/// <summary>
+		/// 插入或删除行后，各列校验通过的值随行移动
+		/// </summary>
+		protected override void OnRowsAdded(DataGridViewRowsAddedEventArgs e)
+		{
+			base.OnRowsAdded(e);
+			this.MoveValidityValue(e.RowIndex + this.Rows.Fixed, e.RowCount);
+		}
+
+		protected override void OnRowsRemoved(DataGridViewRowsRemovedEventArgs e)
+		{
+			base.OnRowsRemoved(e);
+			this.MoveValidityValue(e.RowIndex + this.Rows.Fixed, -e.RowCount);
+		}
+
+		/// <summary>
+		/// iFrom行起的校验值移动iCount行（负数为上移，被删行的值丢弃）
+		/// </summary>
+		private void MoveValidityValue(int iFrom, int iCount)
+		{
+			foreach (InputColumn ic in this.Colmns.Values)
+			{
+				Hashtable ht = (Hashtable)ic.ValidityValue.Clone();
+				ic.ValidityValue.Clear();
+				foreach (DictionaryEntry de in ht)
+				{
+					int iRow = int.Parse(de.Key.ToString().Trim('{', '}'));
+					if (iRow < iFrom)
+						ic.ValidityValue[de.Key] = de.Value;
+					else if (iRow >= iFrom - iCount)
+						ic.ValidityValue["{" + (iRow + iCount) + "}"] = de.Value;
+				}
+			}
+		}
+
 		private void InsertMenuItem_Click(object sender, EventArgs e)
 		{
 			if (!this.ReadOnly && this.CurrentCell != null)

@@ -843,7 +843,7 @@ namespace ZENLEREX.Client.Chhs
 			if (IsPackageManage) 
 			{
 				//验证包装形式是否录入
-				if(_GridInput[iRow,"PackageCode"]==null || _GridInput[iRow,"PackageName"].ToString()=="")
+				if(_GridInput[iRow,"PackageCode"]==null || _GridInput[iRow,"PackageName"]==null || _GridInput[iRow,"PackageName"].ToString()=="")
 				{
 					MessageWindow.Show(sMessageHead+"\"包装形式\"不能为空！",StaticVariable.MessageBoxTitle,MessageBoxButtons.OK,MessageBoxIcon.Error);
 					_GridInput.Focus();
@@ -861,7 +861,7 @@ namespace ZENLEREX.Client.Chhs
 			if (IsGradeManage) 
 			{
 				//验证等级是否录入
-				if(_GridInput[iRow,"GradeCode"]==null || _GridInput[iRow,"GradeName"].ToString()=="")
+				if(_GridInput[iRow,"GradeCode"]==null || _GridInput[iRow,"GradeName"]==null || _GridInput[iRow,"GradeName"].ToString()=="")
 				{
 					MessageWindow.Show(sMessageHead+"\"等级\"不能为空！",StaticVariable.MessageBoxTitle,MessageBoxButtons.OK,MessageBoxIcon.Error);
 					_GridInput.Focus();
