@@ -26,7 +26,7 @@ namespace ZENLEREX.Client.Chhs
 			DataTable dt = DataBase.Query("SELECT UserCode, UserName FROM Users WHERE UserCode=@Value", name => args.Length > 0 ? args[0] : null);
 			if (dt.Rows.Count == 0)
 			{
-				MessageWindow.Show("用户编号不存在！", StaticVariable.MessageBoxTitle, MessageBoxButtons.OK, MessageBoxIcon.Error);
+				MessageBox.Show("用户编号不存在！", StaticVariable.MessageBoxTitle, MessageBoxButtons.OK, MessageBoxIcon.Error);
 				return null;
 			}
 			StaticVariable.OperationUserCode = dt.Rows[0]["UserCode"].ToString();

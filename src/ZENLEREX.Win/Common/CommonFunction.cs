@@ -36,7 +36,7 @@ namespace ZENLEREX.Win.Common
 			if (DataBase.Query("SELECT AppCode FROM UserRight WHERE UserCode=@UserCode AND AppCode=@AppCode",
 				name => name == "UserCode" ? StaticVariable.OperationUserCode : sAppCode).Rows.Count > 0)
 				return true;
-			MessageWindow.Show("您没有该功能的操作权限！", StaticVariable.MessageBoxTitle, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+			MessageBox.Show("您没有该功能的操作权限！", StaticVariable.MessageBoxTitle, MessageBoxButtons.OK, MessageBoxIcon.Warning);
 			return false;
 		}
 	}

@@ -205,7 +205,7 @@ namespace ZENLEREX.Win.Frm
 			foreach (MyInputText mit in this.inputTexts)
 				if (mit.Required && mit.Text.Trim() == "")
 				{
-					MessageWindow.Show("\"" + mit.Caption + "\"不能为空！", StaticVariable.MessageBoxTitle, MessageBoxButtons.OK, MessageBoxIcon.Error);
+					MessageBox.Show("\"" + mit.Caption + "\"不能为空！", StaticVariable.MessageBoxTitle, MessageBoxButtons.OK, MessageBoxIcon.Error);
 					mit.Focus();
 					return false;
 				}
@@ -319,7 +319,7 @@ namespace ZENLEREX.Win.Frm
 				string sHelp = "";
 				foreach (ToolBarButton button in this.toolBarBase.Buttons)
 					if (button.Tag != null && button.Visible) sHelp += button.Text + "\t" + button.ToolTipText + "\n";
-				MessageWindow.Show(sHelp, StaticVariable.MessageBoxTitle, MessageBoxButtons.OK, MessageBoxIcon.Information);
+				MessageBox.Show(sHelp, StaticVariable.MessageBoxTitle, MessageBoxButtons.OK, MessageBoxIcon.Information);
 			}
 			base.OnKeyDown(e);
 		}

@@ -361,7 +361,7 @@ namespace ZENLEREX.Client.Chhs
 			{
 				if(this.OperationState==2)
 					this.BillInputControlResume();
-				if(ds!=null)MessageWindow.Show(ds.Tables["Exception"].Rows[0]["Message"].ToString().Trim(),StaticVariable.MessageBoxTitle,MessageBoxButtons.OK,MessageBoxIcon.Error);
+				if(ds!=null)MessageBox.Show(ds.Tables["Exception"].Rows[0]["Message"].ToString().Trim(),StaticVariable.MessageBoxTitle,MessageBoxButtons.OK,MessageBoxIcon.Error);
 			}
 		}
 
@@ -391,13 +391,13 @@ namespace ZENLEREX.Client.Chhs
 					if(this.SaveOperation(this.ServerInsertOperationObjectCode,BillData,ref ds)==true)
 						this.OperationState=2;
 					else
-						MessageWindow.Show(ds.Tables[0].Rows[0]["Message"].ToString(),StaticVariable.MessageBoxTitle,MessageBoxButtons.OK,MessageBoxIcon.Error);
+						MessageBox.Show(ds.Tables[0].Rows[0]["Message"].ToString(),StaticVariable.MessageBoxTitle,MessageBoxButtons.OK,MessageBoxIcon.Error);
 					break;
 				case 1:					//修改保存	
 					if(this.SaveOperation(this.ServerUpdateOperationObjectCode, BillData,ref ds)==true)
 						this.OperationState=2;
 					else
-						MessageWindow.Show(ds.Tables[0].Rows[0]["Message"].ToString(),StaticVariable.MessageBoxTitle,MessageBoxButtons.OK,MessageBoxIcon.Error);
+						MessageBox.Show(ds.Tables[0].Rows[0]["Message"].ToString(),StaticVariable.MessageBoxTitle,MessageBoxButtons.OK,MessageBoxIcon.Error);
 					break;
 			}
 		}
@@ -409,13 +409,13 @@ namespace ZENLEREX.Client.Chhs
 		{
 			DataSet ds=null;
 			if(this.FindControl(this.QueryConditionObjectCode).Text.Trim()=="")
-				MessageWindow.Show("当前无可操作的单据！",StaticVariable.MessageBoxTitle,MessageBoxButtons.OK,MessageBoxIcon.Error);
+				MessageBox.Show("当前无可操作的单据！",StaticVariable.MessageBoxTitle,MessageBoxButtons.OK,MessageBoxIcon.Error);
 			else if(this.FindControl(this.CheckObjectCode).Text.Trim()!="" && this.FindControl(this.CheckObjectCode).Text.Trim()!="null")
-				MessageWindow.Show("当前单据已审核,不能删除！",StaticVariable.MessageBoxTitle,MessageBoxButtons.OK,MessageBoxIcon.Error);
+				MessageBox.Show("当前单据已审核,不能删除！",StaticVariable.MessageBoxTitle,MessageBoxButtons.OK,MessageBoxIcon.Error);
 			else
 			{
 				if(this.QueryCondition==null)return;
-				if(MessageWindow.Show("是否删除当前单据？",StaticVariable.MessageBoxTitle,MessageBoxButtons.YesNo,MessageBoxIcon.Question)==DialogResult.No) return;
+				if(MessageBox.Show("是否删除当前单据？",StaticVariable.MessageBoxTitle,MessageBoxButtons.YesNo,MessageBoxIcon.Question)==DialogResult.No) return;
 				//数据库删除
 				if(this.DeleteOperation(this.ServerDelOperationObjectCode,ref ds)==true)
 				{
@@ -425,7 +425,7 @@ namespace ZENLEREX.Client.Chhs
 				}
 				else
 				{
-					MessageWindow.Show(ds.Tables["Exception"].Rows[0]["Message"].ToString().Trim(),StaticVariable.MessageBoxTitle,MessageBoxButtons.OK,MessageBoxIcon.Error);
+					MessageBox.Show(ds.Tables["Exception"].Rows[0]["Message"].ToString().Trim(),StaticVariable.MessageBoxTitle,MessageBoxButtons.OK,MessageBoxIcon.Error);
 				}
 			}
 		}
@@ -436,11 +436,11 @@ namespace ZENLEREX.Client.Chhs
 		private void UpdateButtonOperation()
 		{
 			if(this.FindControl(this.QueryConditionObjectCode).Text.Trim()=="")
-				MessageWindow.Show("当前无可操作的单据！",StaticVariable.MessageBoxTitle,MessageBoxButtons.OK,MessageBoxIcon.Error);
+				MessageBox.Show("当前无可操作的单据！",StaticVariable.MessageBoxTitle,MessageBoxButtons.OK,MessageBoxIcon.Error);
 			else if(this.FindControl(this.CheckObjectCode).Text.Trim()!="" && this.FindControl(this.CheckObjectCode).Text.Trim()!="null")
-				MessageWindow.Show("当前单据已审核,不能修改！",StaticVariable.MessageBoxTitle,MessageBoxButtons.OK,MessageBoxIcon.Error);
+				MessageBox.Show("当前单据已审核,不能修改！",StaticVariable.MessageBoxTitle,MessageBoxButtons.OK,MessageBoxIcon.Error);
 			else if(this.FindControl("ChalkItUpMan")!=null && this.FindControl("ChalkItUpMan").Text.Trim()!="" && this.FindControl("ChalkItUpMan").Text.Trim()!="null")
-				MessageWindow.Show("当前单据已审核,不能修改！",StaticVariable.MessageBoxTitle,MessageBoxButtons.OK,MessageBoxIcon.Error);
+				MessageBox.Show("当前单据已审核,不能修改！",StaticVariable.MessageBoxTitle,MessageBoxButtons.OK,MessageBoxIcon.Error);
 			else
 			{
 				this.OperationState=1;
@@ -467,7 +467,7 @@ namespace ZENLEREX.Client.Chhs
 			//检查查询条件是否为空
 			if(this.FindControl(this.QueryConditionObjectCode).Text.Trim()=="")
 			{
-				MessageWindow.Show("当前无可操作的单据！",StaticVariable.MessageBoxTitle,MessageBoxButtons.OK,MessageBoxIcon.Error);
+				MessageBox.Show("当前无可操作的单据！",StaticVariable.MessageBoxTitle,MessageBoxButtons.OK,MessageBoxIcon.Error);
 				return;
 			}
 			DataTable CheckCondition=this.QueryCondition.Copy();
@@ -492,7 +492,7 @@ namespace ZENLEREX.Client.Chhs
 				this.ToolStateData();
 			}
 			else
-				MessageWindow.Show(ds.Tables["Exception"].Rows[0]["Message"].ToString().Trim(),StaticVariable.MessageBoxTitle,MessageBoxButtons.OK,MessageBoxIcon.Error);
+				MessageBox.Show(ds.Tables["Exception"].Rows[0]["Message"].ToString().Trim(),StaticVariable.MessageBoxTitle,MessageBoxButtons.OK,MessageBoxIcon.Error);
 		}
 
 		/// <summary>
@@ -503,7 +503,7 @@ namespace ZENLEREX.Client.Chhs
 			//检查查询条件是否为空
 			if(this.FindControl(this.QueryConditionObjectCode).Text.Trim()=="")
 			{
-				MessageWindow.Show("当前无可操作的单据！",StaticVariable.MessageBoxTitle,MessageBoxButtons.OK,MessageBoxIcon.Error);
+				MessageBox.Show("当前无可操作的单据！",StaticVariable.MessageBoxTitle,MessageBoxButtons.OK,MessageBoxIcon.Error);
 				return;
 			}
 			DataTable CheckCondition=this.QueryCondition.Copy();
@@ -519,7 +519,7 @@ namespace ZENLEREX.Client.Chhs
 				this.ToolStateData();
 			}
 			else
-				MessageWindow.Show(ds.Tables["Exception"].Rows[0]["Message"].ToString().Trim(),StaticVariable.MessageBoxTitle,MessageBoxButtons.OK,MessageBoxIcon.Error);
+				MessageBox.Show(ds.Tables["Exception"].Rows[0]["Message"].ToString().Trim(),StaticVariable.MessageBoxTitle,MessageBoxButtons.OK,MessageBoxIcon.Error);
 			if(ds!=null)ds.Dispose();
 		}
 		#endregion
@@ -807,7 +807,7 @@ namespace ZENLEREX.Client.Chhs
 			{
 				if(_GridInput[iRow,"ProductNumber"]==null || _GridInput[iRow,"ProductNumber"].ToString()=="")
 				{
-					MessageWindow.Show(sMessageHead+"\"批号\"不能为空！",StaticVariable.MessageBoxTitle,MessageBoxButtons.OK,MessageBoxIcon.Error);
+					MessageBox.Show(sMessageHead+"\"批号\"不能为空！",StaticVariable.MessageBoxTitle,MessageBoxButtons.OK,MessageBoxIcon.Error);
 					_GridInput.Focus();
 					_GridInput.Select(iRow, _GridInput.Cols["ProductNumber"].Index);
 					System.Windows.Forms.SendKeys.Send(" ".ToString());
@@ -823,7 +823,7 @@ namespace ZENLEREX.Client.Chhs
 			{			
 				if(_GridInput[iRow,"MaterialAreaName"]==null || _GridInput[iRow,"MaterialAreaName"].ToString().Trim()=="")
 				{
-					MessageWindow.Show(sMessageHead+"\"货区\"不能为空！",StaticVariable.MessageBoxTitle,MessageBoxButtons.OK,MessageBoxIcon.Error);
+					MessageBox.Show(sMessageHead+"\"货区\"不能为空！",StaticVariable.MessageBoxTitle,MessageBoxButtons.OK,MessageBoxIcon.Error);
 					_GridInput.Focus();
 					_GridInput.Select(iRow,_GridInput.Cols["MaterialAreaName"].Index);
 					System.Windows.Forms.SendKeys.Send(" ".ToString());
@@ -845,7 +845,7 @@ namespace ZENLEREX.Client.Chhs
 				//验证包装形式是否录入
 				if(_GridInput[iRow,"PackageCode"]==null || _GridInput[iRow,"PackageName"]==null || _GridInput[iRow,"PackageName"].ToString()=="")
 				{
-					MessageWindow.Show(sMessageHead+"\"包装形式\"不能为空！",StaticVariable.MessageBoxTitle,MessageBoxButtons.OK,MessageBoxIcon.Error);
+					MessageBox.Show(sMessageHead+"\"包装形式\"不能为空！",StaticVariable.MessageBoxTitle,MessageBoxButtons.OK,MessageBoxIcon.Error);
 					_GridInput.Focus();
 					_GridInput.Select(iRow,_GridInput.Cols["PackageName"].Index);
 					System.Windows.Forms.SendKeys.Send(" ".ToString());
@@ -863,7 +863,7 @@ namespace ZENLEREX.Client.Chhs
 				//验证等级是否录入
 				if(_GridInput[iRow,"GradeCode"]==null || _GridInput[iRow,"GradeName"]==null || _GridInput[iRow,"GradeName"].ToString()=="")
 				{
-					MessageWindow.Show(sMessageHead+"\"等级\"不能为空！",StaticVariable.MessageBoxTitle,MessageBoxButtons.OK,MessageBoxIcon.Error);
+					MessageBox.Show(sMessageHead+"\"等级\"不能为空！",StaticVariable.MessageBoxTitle,MessageBoxButtons.OK,MessageBoxIcon.Error);
 					_GridInput.Focus();
 					_GridInput.Select(iRow,_GridInput.Cols["GradeName"].Index);
 					System.Windows.Forms.SendKeys.Send(" ".ToString());
@@ -880,7 +880,7 @@ namespace ZENLEREX.Client.Chhs
 				if(_GridInput[iRow,"DefaultWareHouseCode"]==null 
 					|| _GridInput[iRow,"DefaultWareHouseCode"].ToString()==""
 					|| _GridInput[iRow,"DefaultWareHouseCode"].ToString().Trim()!=WareHouseCode.Trim())
-				if(MessageWindow.Show(sMessageHead+"物料默认仓库与单据录入仓库不一致,是否继续？",StaticVariable.MessageBoxTitle,MessageBoxButtons.YesNo,MessageBoxIcon.Question)!=DialogResult.Yes)
+				if(MessageBox.Show(sMessageHead+"物料默认仓库与单据录入仓库不一致,是否继续？",StaticVariable.MessageBoxTitle,MessageBoxButtons.YesNo,MessageBoxIcon.Question)!=DialogResult.Yes)
 				{
 					_GridInput.Focus();
 					_GridInput.Select(iRow,_GridInput.Cols["MaterialCode"].Index);
