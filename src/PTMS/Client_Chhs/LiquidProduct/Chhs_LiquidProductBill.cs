@@ -377,7 +377,7 @@ namespace ZENLEREX.Client.Chhs
 			//处理Grid数据有效性验证
 			GridInput _GridInput=(GridInput)this.FindControl(this.GridInputName);
 			//循环遍历Grid中每一行
-			for(int i=_GridInput.Rows.Fixed;i<_GridInput.AvailabilityDataRows + (_GridInput.Rows).Fixed;i++ )
+			for(int i=_GridInput.Rows.Fixed;i<_GridInput.AvailabilityDataRows + _GridInput.Rows.Fixed;i++ )
 			{
 				if(this.JudgeGridRowCol(_GridInput,i)==false)
 					return;
@@ -486,7 +486,7 @@ namespace ZENLEREX.Client.Chhs
 			{
 				//UI操作
 				this.FindControl(this.CheckObjectCode).Text=StaticVariable.OperationUserCode;
-				this.FindControl("CheckerName").Text=StaticVariable.OperationUserName.ToString();
+				this.FindControl("CheckerName").Text=StaticVariable.OperationUserName;
 				this.FindControl("CheckDate").Text=StaticVariable.NewDateTime.ToString();
 				//审核后显示和审核
 				this.ToolStateData();
@@ -771,7 +771,7 @@ namespace ZENLEREX.Client.Chhs
 					//录入表格
 					GridInput _GridInput=(GridInput)this.FindControl(this.GridInputName);
 					int FixedRow = _GridInput.Rows.Fixed;
-					int iRowCount = (_GridInput.AvailabilityDataRows + (_GridInput.Rows).Fixed);
+					int iRowCount = _GridInput.AvailabilityDataRows + _GridInput.Rows.Fixed;
 					if(sc.ValidityValue==string.Empty)
 					{
 						for(int Row=FixedRow;Row<iRowCount;Row++)
@@ -810,7 +810,7 @@ namespace ZENLEREX.Client.Chhs
 					MessageBox.Show(sMessageHead+"\"批号\"不能为空！",StaticVariable.MessageBoxTitle,MessageBoxButtons.OK,MessageBoxIcon.Error);
 					_GridInput.Focus();
 					_GridInput.Select(iRow, _GridInput.Cols["ProductNumber"].Index);
-					System.Windows.Forms.SendKeys.Send(" ".ToString());
+					System.Windows.Forms.SendKeys.Send(" ");
 					return false;
 				}
 			}
@@ -826,7 +826,7 @@ namespace ZENLEREX.Client.Chhs
 					MessageBox.Show(sMessageHead+"\"货区\"不能为空！",StaticVariable.MessageBoxTitle,MessageBoxButtons.OK,MessageBoxIcon.Error);
 					_GridInput.Focus();
 					_GridInput.Select(iRow,_GridInput.Cols["MaterialAreaName"].Index);
-					System.Windows.Forms.SendKeys.Send(" ".ToString());
+					System.Windows.Forms.SendKeys.Send(" ");
 					return false;
 				}
 			}
@@ -848,7 +848,7 @@ namespace ZENLEREX.Client.Chhs
 					MessageBox.Show(sMessageHead+"\"包装形式\"不能为空！",StaticVariable.MessageBoxTitle,MessageBoxButtons.OK,MessageBoxIcon.Error);
 					_GridInput.Focus();
 					_GridInput.Select(iRow,_GridInput.Cols["PackageName"].Index);
-					System.Windows.Forms.SendKeys.Send(" ".ToString());
+					System.Windows.Forms.SendKeys.Send(" ");
 					return false;
 				}
 			}
@@ -866,7 +866,7 @@ namespace ZENLEREX.Client.Chhs
 					MessageBox.Show(sMessageHead+"\"等级\"不能为空！",StaticVariable.MessageBoxTitle,MessageBoxButtons.OK,MessageBoxIcon.Error);
 					_GridInput.Focus();
 					_GridInput.Select(iRow,_GridInput.Cols["GradeName"].Index);
-					System.Windows.Forms.SendKeys.Send(" ".ToString());
+					System.Windows.Forms.SendKeys.Send(" ");
 					return false;
 				}
 			}
@@ -874,9 +874,9 @@ namespace ZENLEREX.Client.Chhs
 			//物料默认仓库不为空时，提醒
 			StaticVariable.RefreshAccInformation();
 			if(StaticVariable.GetAccInformation("Chhs_DefaultWareHouse")!=string.Empty 
-				&& StaticVariable.GetAccInformation("Chhs_DefaultWareHouse").ToString()!="0")
+				&& StaticVariable.GetAccInformation("Chhs_DefaultWareHouse")!="0")
 			{
-				String WareHouseCode=((MyInputText)this.FindControl("WareHouseCode")).Text.Trim();
+				String WareHouseCode=this.FindControl("WareHouseCode").Text.Trim();
 				if(_GridInput[iRow,"DefaultWareHouseCode"]==null 
 					|| _GridInput[iRow,"DefaultWareHouseCode"].ToString()==""
 					|| _GridInput[iRow,"DefaultWareHouseCode"].ToString().Trim()!=WareHouseCode.Trim())
@@ -884,7 +884,7 @@ namespace ZENLEREX.Client.Chhs
 				{
 					_GridInput.Focus();
 					_GridInput.Select(iRow,_GridInput.Cols["MaterialCode"].Index);
-					System.Windows.Forms.SendKeys.Send(" ".ToString());
+					System.Windows.Forms.SendKeys.Send(" ");
 					return false;
 				}
 			}
@@ -901,7 +901,7 @@ namespace ZENLEREX.Client.Chhs
 			//货区
 			if(sColName == "MaterialAreaName" || sColName == "MaterialAreaCode")
 			{
-				if(((MyInputText)this.FindControl("IsMaterialAreaManage")).Text.Trim()=="True")
+				if(this.FindControl("IsMaterialAreaManage").Text.Trim()=="True")
 					_GridInput.Cols["MaterialAreaName"].AllowEditing=true;
 				else
 					_GridInput.Cols["MaterialAreaName"].AllowEditing=false;
@@ -920,7 +920,7 @@ namespace ZENLEREX.Client.Chhs
 			else if(sColName=="GradeCode" || sColName=="GradeName")
 			{
 				//判断是否存在申请单
-				if(this.FindControl("ApplyIOCode").Text!=null && this.FindControl("ApplyIOCode").Text.ToString()!="")
+				if(this.FindControl("ApplyIOCode").Text!=null && this.FindControl("ApplyIOCode").Text!="")
 					_GridInput.Cols["GradeName"].AllowEditing=false;
 				else
 					_GridInput.Cols["GradeName"].AllowEditing=true;
