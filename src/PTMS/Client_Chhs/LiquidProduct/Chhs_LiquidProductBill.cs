@@ -941,19 +941,19 @@ namespace ZENLEREX.Client.Chhs
 			if (sColName.Trim()=="FactInQuantity")						//处理实际数量栏
 			{
 				//进行计算
-				decimal m_FactInQuantity=(decimal)0;
+				decimal m_FactInQuantity=0;
 				if(_GridInput[iRow,"FactInQuantity"]!=null)
 					m_FactInQuantity=decimal.Parse(_GridInput[iRow,"FactInQuantity"].ToString());
-				decimal m_FactPrice=(decimal)0;
+				decimal m_FactPrice=0;
 				if(_GridInput[iRow,"FactPrice"]!=null)
 					m_FactPrice=decimal.Parse(_GridInput[iRow,"FactPrice"].ToString());
-				decimal m_PlanPrice=(decimal)0;
+				decimal m_PlanPrice=0;
 				if(_GridInput[iRow,"PlanPrice"]!=null)
 					m_PlanPrice=decimal.Parse(_GridInput[iRow,"PlanPrice"].ToString());
-				decimal m_ConverRate=(decimal)0;
+				decimal m_ConverRate=0;
 				if(_GridInput[iRow,"ConverRate"]!=null)
 					m_ConverRate=decimal.Parse(_GridInput[iRow,"ConverRate"].ToString());
-				decimal m_AssiQuantity=(decimal)0;
+				decimal m_AssiQuantity=0;
 				decimal m_FactInMoney=CommonFunction.MoneyDeci(m_FactInQuantity*m_FactPrice);
 				if(m_FactInMoney!=0)
 					_GridInput[iRow,"FactInMoney"] = m_FactInMoney;
@@ -978,10 +978,10 @@ namespace ZENLEREX.Client.Chhs
 			if (sColName.Trim()=="FactPrice")			//处理实际单价栏
 			{
 				//进行计算
-				decimal m_FactInQuantity=(decimal)0;
+				decimal m_FactInQuantity=0;
 				if(_GridInput[iRow,"FactInQuantity"]!=null)
 					m_FactInQuantity=decimal.Parse(_GridInput[iRow,"FactInQuantity"].ToString());
-				decimal m_FactPrice=(decimal)0;
+				decimal m_FactPrice=0;
 				if(_GridInput[iRow,"FactPrice"]!=null)
 					m_FactPrice=decimal.Parse(_GridInput[iRow,"FactPrice"].ToString());
 				decimal m_FactInMoney=CommonFunction.MoneyDeci(m_FactInQuantity*m_FactPrice);
@@ -993,10 +993,10 @@ namespace ZENLEREX.Client.Chhs
 			if (sColName.Trim()=="FactInMoney")			//处理实际金额栏
 			{
 				//进行计算
-				decimal m_FactInQuantity=(decimal)0;
+				decimal m_FactInQuantity=0;
 				if(_GridInput[iRow,"FactInQuantity"]!=null)
 					m_FactInQuantity=decimal.Parse(_GridInput[iRow,"FactInQuantity"].ToString());
-				decimal m_FactInMoney=(decimal)0;
+				decimal m_FactInMoney=0;
 				if(_GridInput[iRow,"FactInMoney"]!=null)
 					m_FactInMoney=decimal.Parse(_GridInput[iRow,"FactInMoney"].ToString());
 				if(m_FactInQuantity==0)
@@ -1017,21 +1017,21 @@ namespace ZENLEREX.Client.Chhs
 				string strIsFloat="";
 				if(_GridInput[iRow,"IsFloat"]!=null)
 					strIsFloat=_GridInput[iRow,"IsFloat"].ToString().Trim();
-				decimal m_AssiQuantity=(decimal)0;
+				decimal m_AssiQuantity=0;
 				if(_GridInput[iRow,"AssiQuantity"]!=null)
 					m_AssiQuantity=decimal.Parse(_GridInput[iRow,"AssiQuantity"].ToString());
-				decimal m_ConverRate=(decimal)0;
+				decimal m_ConverRate=0;
 				if(_GridInput[iRow,"ConverRate"]!=null)
 					m_ConverRate=decimal.Parse(_GridInput[iRow,"ConverRate"].ToString());
-				decimal m_FactPrice=(decimal)0;
+				decimal m_FactPrice=0;
 				if(_GridInput[iRow,"FactPrice"]!=null)
 					m_FactPrice=decimal.Parse(_GridInput[iRow,"FactPrice"].ToString());
-				decimal m_PlanPrice=(decimal)0;
+				decimal m_PlanPrice=0;
 				if(_GridInput[iRow,"PlanPrice"]!=null)
 					m_PlanPrice=decimal.Parse(_GridInput[iRow,"PlanPrice"].ToString());
-				decimal m_FactInMoney=(decimal)0;
-				decimal m_FactInQuantity=(decimal)0;
-				decimal m_PlanMoney=(decimal)0;
+				decimal m_FactInMoney=0;
+				decimal m_FactInQuantity=0;
+				decimal m_PlanMoney=0;
 					if(m_ConverRate==0)
 					{
 						_GridInput[iRow,"AssiQuantity"] =null;
@@ -1098,13 +1098,13 @@ namespace ZENLEREX.Client.Chhs
 			//当发生改变的列是换算单位时
 			if (sColName.Trim()=="AssiUnitCode" || sColName.Trim()=="AssiUnitName")		//处理换算单位栏
 			{
-				decimal m_FactInQuantity=(decimal)0;
+				decimal m_FactInQuantity=0;
 				if(_GridInput[iRow,"FactInQuantity"]!=null)
 					m_FactInQuantity=decimal.Parse(_GridInput[iRow,"FactInQuantity"].ToString());
-				decimal m_ConverRate=(decimal)0;
+				decimal m_ConverRate=0;
 				if(_GridInput[iRow,"ConverRate"]!=null)
 					m_ConverRate=decimal.Parse(_GridInput[iRow,"ConverRate"].ToString());
-				decimal m_AssiQuantity=(decimal)0;
+				decimal m_AssiQuantity=0;
 				if(m_ConverRate==0)
 					_GridInput[iRow,"AssiQuantity"] =null;
 				else
@@ -1119,18 +1119,18 @@ namespace ZENLEREX.Client.Chhs
 			//当发生变化的列是物料时
 			if (sColName.Trim()=="MaterialCode")
 			{
-				decimal m_PlanPrice=(decimal)0;
+				decimal m_PlanPrice=0;
 				if(_GridInput[iRow,"PlanPrice"]!=null)
 					m_PlanPrice=decimal.Parse(_GridInput[iRow,"PlanPrice"].ToString());
 				if(m_PlanPrice==0)
 					_GridInput[iRow,"PlanPrice"] =null;
-				decimal m_FactInQuantity=(decimal)0;
+				decimal m_FactInQuantity=0;
 				if(_GridInput[iRow,"FactInQuantity"]!=null)
 					m_FactInQuantity=decimal.Parse(_GridInput[iRow,"FactInQuantity"].ToString());
-				decimal m_ConverRate=(decimal)0;
+				decimal m_ConverRate=0;
 				if(_GridInput[iRow,"ConverRate"]!=null)
 					m_ConverRate=decimal.Parse(_GridInput[iRow,"ConverRate"].ToString());
-				decimal m_AssiQuantity=(decimal)0;
+				decimal m_AssiQuantity=0;
 				decimal m_PlanMoney=CommonFunction.MoneyDeci(m_FactInQuantity*m_PlanPrice);
 				if(m_PlanMoney!=0)
 					_GridInput[iRow,"PlanMoney"] = m_PlanMoney;
@@ -1203,20 +1203,20 @@ namespace ZENLEREX.Client.Chhs
 			if (sColName.Trim()=="Concentration" || sColName.Trim()=="Volume" || sColName.Trim()=="Proportion")
 			{
 				//获取物料的基准浓度、浓度、剂量和比例
-				decimal o_Baseconcentration=(decimal)0;		//物料的基准浓度
+				decimal o_Baseconcentration=0;		//物料的基准浓度
 				if(_GridInput[iRow,"BaseConcentration"]!=null && decimal.Parse(_GridInput[iRow,"BaseConcentration"].ToString())!=0 )
 					o_Baseconcentration=decimal.Parse(_GridInput[iRow,"BaseConcentration"].ToString());
-				decimal o_concentration=(decimal)0;			//物料的浓度
+				decimal o_concentration=0;			//物料的浓度
 				if(_GridInput[iRow,"Concentration"]!=null)
 					o_concentration=decimal.Parse(_GridInput[iRow,"Concentration"].ToString());
-				decimal o_Volume=(decimal)0;				//物料的剂量
+				decimal o_Volume=0;				//物料的剂量
 				if(_GridInput[iRow,"Volume"]!=null)
 					o_Volume=decimal.Parse(_GridInput[iRow,"Volume"].ToString());
-				decimal o_Proportion=(decimal)0;			//物料的比例
+				decimal o_Proportion=0;			//物料的比例
 				if(_GridInput[iRow,"Proportion"]!=null)
 					o_Proportion=decimal.Parse(_GridInput[iRow,"Proportion"].ToString());
 				//计算物料的实际数量
-				decimal t_FactInQuantity=(decimal)0;
+				decimal t_FactInQuantity=0;
 				if(o_Baseconcentration!=100)
 					t_FactInQuantity=CommonFunction.NumberDeci(o_Volume*o_Proportion/1000);
 				else
@@ -1229,18 +1229,18 @@ namespace ZENLEREX.Client.Chhs
 				else
 					return;
 				//计算物料的换算数量
-				decimal m_ConverRate=(decimal)0;
+				decimal m_ConverRate=0;
 				if(_GridInput[iRow,"ConverRate"]!=null)
 					m_ConverRate=decimal.Parse(_GridInput[iRow,"ConverRate"].ToString());
-				decimal m_FactPrice=(decimal)0;
+				decimal m_FactPrice=0;
 				if(_GridInput[iRow,"FactPrice"]!=null)
 					m_FactPrice=decimal.Parse(_GridInput[iRow,"FactPrice"].ToString());
-				decimal m_PlanPrice=(decimal)0;
+				decimal m_PlanPrice=0;
 				if(_GridInput[iRow,"PlanPrice"]!=null)
 					m_PlanPrice=decimal.Parse(_GridInput[iRow,"PlanPrice"].ToString());
-				decimal t_FactInMoney=(decimal)0;
-				decimal t_PlanMoney=(decimal)0;
-				decimal t_AssiQuantity=(decimal)0;
+				decimal t_FactInMoney=0;
+				decimal t_PlanMoney=0;
+				decimal t_AssiQuantity=0;
 				if(t_FactInQuantity==0)
 					_GridInput[iRow,"FactInMoney"] =null;
 				else
