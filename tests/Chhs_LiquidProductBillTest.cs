@@ -7,9 +7,9 @@ using ZENLEREX.Win.UserControl;
 namespace PTMS.Tests
 {
 	/// <summary>
-	/// JOBS.md 各项工作，经真实的启动、窗体和工具栏
+	/// 液体产品入库单的各项操作，经真实的启动、窗体和工具栏
 	/// </summary>
-	public class JobTest : BillTest
+	public class Chhs_LiquidProductBillTest : BillTest
 	{
 		[Fact]
 		public void StartOpensNewBillCopyOrQuery()
