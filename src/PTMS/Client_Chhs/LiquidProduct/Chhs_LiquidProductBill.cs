@@ -444,7 +444,7 @@ namespace ZENLEREX.Client.Chhs
 			else
 			{
 				this.OperationState=1;
-				this.UptateInputControlStateData();
+				this.UpdateInputControlStateData();
 			}
 		}
 
@@ -528,7 +528,7 @@ namespace ZENLEREX.Client.Chhs
 		/// <summary>
 		/// 录入控件状态处理
 		/// </summary>
-		private void UptateInputControlStateData()
+		private void UpdateInputControlStateData()
 		{
 			//设置录入表格中每一列的可操作状态
 			GridInput _GridInput=(GridInput)this.FindControl(this.GridInputName);
@@ -609,7 +609,7 @@ namespace ZENLEREX.Client.Chhs
 			{
 				case "AddButton":
 					this.OperationState=0;
-					this.UptateInputControlStateData();
+					this.UpdateInputControlStateData();
 					break;
 				case "UpdateButton":
 					this.UpdateButtonOperation();
